@@ -1,5 +1,4 @@
 using Zalvedor.Core.Geo.GeoPix;
-using Zalvedor.Core.Primitives;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -26,9 +25,9 @@ namespace Zalvedor.Core.Geo
       }
 
       /// <summary>
-      /// When p1 equals p2 this returns the squared distance to that point. Otherwise it divides
-      /// the area by the squared length, which gives the squared distance only after the area is
-      /// also squared; as written it is area over length squared.
+      /// Squared perpendicular distance from q to the infinite line through p1 and p2, as the
+      /// squared area over the squared length. When p1 equals p2 this returns the squared distance
+      /// to that point.
       /// </summary>
       public static double SquaredEuclideanDistance((double x, double y) q, (double x, double y) p1,
         (double x, double y) p2)
@@ -43,7 +42,7 @@ namespace Zalvedor.Core.Geo
           return dx * dx + dy * dy;
         }
         else
-          return Math.Abs(q.x * (p2.y - p1.y) - q.y * (p2.x - p1.x) + p2.x * p1.y - p2.y * p1.x) / len2;
+          return MathX.Sqr(q.x * (p2.y - p1.y) - q.y * (p2.x - p1.x) + p2.x * p1.y - p2.y * p1.x) / len2;
       }
 
       /// <summary>
@@ -55,7 +54,7 @@ namespace Zalvedor.Core.Geo
       {
         var p0 = p.Components;
         var n = p0.Length;
-        var p1Arr = p1.Components;
+        var p1Arr = p1.Components.ToArray();
         var p2Arr = p2.Components;
         double[] t;
 

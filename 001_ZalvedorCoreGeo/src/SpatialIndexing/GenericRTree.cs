@@ -555,7 +555,7 @@ namespace Zalvedor.Core.Geo.SpatialIndexing
             (Node<TEntry>? tree, int childIndex) = FindLeaf(Root, entry);
             // FindLeaf descends only into children whose envelope intersects the entry's, so the
             // entry passed in must carry an envelope that overlaps its stored one. Matching is by
-            // key through _comparer, and the first match is removed.
+            // key through _comparer among overlapping envelopes, and the first match is removed.
             if (tree == null)
             {
                 // Deleting a key that is not in the tree throws.
@@ -567,15 +567,12 @@ namespace Zalvedor.Core.Geo.SpatialIndexing
 
             // A root internal node left with one child is replaced by that child, dropping a
             // level.
-            if (Root.ChildCount == 1)
+            while (Root.ChildCount == 1 && Root is Node<Node> intern)
             {
-                if (Root is Node<Node> intern)
-                {
-                    Node child = intern.Children[0];
-                    child.SetParent(null);
-                    Root = child;
-                    RootHeight--;
-                }
+                Node child = intern.Children[0];
+                child.SetParent(null);
+                Root = child;
+                RootHeight--;
             }
             Count--;
         }
@@ -629,9 +626,13 @@ namespace Zalvedor.Core.Geo.SpatialIndexing
                         Insert(entry, RootHeight);
                     }
                 }
-                else
+                else if (reinsert.Node is Node<Node> internItem)
                 {
-                    Insert(reinsert.Node, reinsert.Level);
+                    // The children of an eliminated internal node go back under nodes of its depth.
+                    foreach (var child in internItem.Children)
+                    {
+                        Insert(child, reinsert.Level + 1);
+                    }
                 }
             }
         }
@@ -657,7 +658,7 @@ namespace Zalvedor.Core.Geo.SpatialIndexing
                     int i = 0;
                     foreach (var item in leaf.Children) 
                     {
-                        if (_comparer.Equals(item.Key, entry.Key))
+                        if (_comparer.Equals(item.Key, entry.Key) && item.Envelope.Intersects(entry.Envelope))
                         {
                             return (leaf, i);
                         }
@@ -674,6 +675,7 @@ namespace Zalvedor.Core.Geo.SpatialIndexing
             // The new root is an empty leaf, for which Search yields nothing.
             Root = new Node<TEntry>(null, new List<TEntry>(this._maxEntries + 1));
             RootHeight = 0;
+            Count = 0;
         }
 
         private Node ChooseSubtree(Node src, int height, in Envelope e)
