@@ -1,3 +1,5 @@
+using System;
+
 namespace Zalvedor.Core.Geo.SpatialIndexing
 {
     public partial class GenericRTree<TKey, TEntry>
@@ -22,7 +24,7 @@ namespace Zalvedor.Core.Geo.SpatialIndexing
             var envelope = node.Envelope;
             var children = node.Children;
             children.Sort((a, b) => a.Envelope.DistanceTo(envelope).CompareTo(b.Envelope.DistanceTo(envelope)));
-            int count = System.Math.Max(1, children.Count * 3 / 10);
+            int count = Math.Max(1, children.Count * 3 / 10);
             int keep = children.Count - count;
             var removed = children.GetRange(keep, count);
             children.RemoveRange(keep, count);
