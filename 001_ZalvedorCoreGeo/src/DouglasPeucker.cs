@@ -14,12 +14,13 @@ namespace Zalvedor.Core.Geo
     {
       /// <summary>
       /// Perpendicular distance from q to the infinite line through p1 and p2, as twice the
-      /// triangle area over the base. When p1 equals p2 the length is zero and the result is NaN or
-      /// infinity.
+      /// triangle area over the base. When p1 equals p2 this returns the distance to that point.
       /// </summary>
       public static double PixelPoint(PixelPointF q, PixelPointF p1, PixelPointF p2)
       {
         double len = p2.DistanceTo(ref p1);
+        if (len == 0)
+          return q.DistanceTo(p1);
         var area = Math.Abs(q._x * (p2._y - p1._y) - q._y * (p2._x - p1._x) + p2._x * p1._y - p2._y * p1._x);
         return area / len;
       }

@@ -307,8 +307,7 @@ namespace Zalvedor.Core.Geo
         /// </summary>
         public TPoint Interpolate<TEnumerable>(TEnumerable points, double distance) where TEnumerable : IEnumerable<TPoint>
         {
-            // The enumerator is not disposed here.
-            var en = points.GetEnumerator();
+            using var en = points.GetEnumerator();
 
             if (!en.MoveNext())
                 return default(TPoint);
@@ -321,10 +320,11 @@ namespace Zalvedor.Core.Geo
                 var a = Subtract(pt2, pt1);
                 var l = Length(a);
                 // The point lies on this segment. A distance of zero or less returns the start of
-                // the first segment, and a negative distance extrapolates backwards.
+                // the first segment, and a negative distance extrapolates backwards. A zero-length
+                // segment gives its start.
                 if (l >= distance)
                 {
-                    var fac = distance / l;
+                    var fac = l == 0 ? 0 : distance / l;
                     return ConstructPoint(pt1.x + fac * a.x, pt1.y + fac * a.y);
                 }
 

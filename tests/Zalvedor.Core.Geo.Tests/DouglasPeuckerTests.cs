@@ -49,6 +49,10 @@ namespace Zalvedor.Core.Geo.Tests
             Assert.Equal(3, DouglasPeucker.DistanceMetrics.PixelPoint(new PixelPointF(0, 3), new PixelPointF(0, 0), new PixelPointF(4, 0)));
             var pixels = new[] { new PixelPointF(0, 0), new PixelPointF(2, 1), new PixelPointF(4, 1), new PixelPointF(6, 3), new PixelPointF(8, 0) };
             Assert.Equal(new[] { pixels[0], pixels[3], pixels[4] }, DouglasPeucker.Simplify(pixels, DouglasPeucker.DistanceMetrics.PixelPoint, 1.5));
+            // A closed ring measures from its shared end point, so its corners stay.
+            Assert.Equal(5, DouglasPeucker.DistanceMetrics.PixelPoint(new PixelPointF(3, 4), new PixelPointF(0, 0), new PixelPointF(0, 0)));
+            var ring = new[] { new PixelPointF(0, 0), new PixelPointF(4, 0), new PixelPointF(4, 4), new PixelPointF(0, 4), new PixelPointF(0, 0) };
+            Assert.Equal(ring, DouglasPeucker.Simplify(ring, DouglasPeucker.DistanceMetrics.PixelPoint, 1));
         }
 
         [Fact]

@@ -53,6 +53,8 @@ namespace Zalvedor.Core.Geo.Tests
             Assert.Equal(P(3, 10), Plane.Interpolate(line, 50));
             Assert.Equal(P(3, 4.5), Plane.Midpoint(line));
             Assert.Equal(P(1.5, 2), Plane.Midpoint(new List<ProjectedPointD> { P(0, 0), P(3, 4) }));
+            // Coincident points have a zero-length segment and no NaN.
+            Assert.Equal(P(1, 1), Plane.Midpoint(new List<ProjectedPointD> { P(1, 1), P(1, 1), P(1, 1) }));
         }
 
         [Fact]
