@@ -15,11 +15,7 @@ namespace Zalvedor.Core.Geo
 
         protected virtual TPoint Add(in TPoint a, in TPoint b)
         {
-            var axy = XY(a);
-            var bxy = XY(b);
-            var h = Add(axy, bxy);
-            return ConstructPoint(h);
-
+            return ConstructPoint(Add(XY(a), XY(b)));
         }
 
         protected static(double x, double y) Add(in(double x, double y) axy, in(double x, double y) bxy)
@@ -29,10 +25,7 @@ namespace Zalvedor.Core.Geo
 
         protected virtual TPoint Subtract(in TPoint a, in TPoint b)
         {
-            var axy = XY(a);
-            var bxy = XY(b);
-            var h = Subtract(axy, bxy);
-            return ConstructPoint(h);
+            return ConstructPoint(Subtract(XY(a), XY(b)));
         }
 
         protected static(double x, double y) Subtract(in(double x, double y) axy, in(double x, double y) bxy)
@@ -42,9 +35,7 @@ namespace Zalvedor.Core.Geo
 
         protected virtual TPoint Scale(in TPoint a, double s)
         {
-            var axy = XY(a);
-            var h = Scale(axy, s);
-            return ConstructPoint(h);
+            return ConstructPoint(Scale(XY(a), s));
         }
 
         protected static(double x, double y) Scale(in(double x, double y) axy, double s)
@@ -59,8 +50,7 @@ namespace Zalvedor.Core.Geo
 
         public double LengthSquared(in TPoint pt)
         {
-            var xy = XY(pt);
-            return LengthSquared(xy);
+            return LengthSquared(XY(pt));
         }
 
         public double Distance(in TPoint ptA, in TPoint ptB)
@@ -70,8 +60,7 @@ namespace Zalvedor.Core.Geo
 
         public double DistanceSquared(in TPoint ptA, in TPoint ptB)
         {
-            var h = Subtract(ptB, ptA);
-            return LengthSquared(h);
+            return LengthSquared(Subtract(ptB, ptA));
         }
 
 
@@ -128,44 +117,44 @@ namespace Zalvedor.Core.Geo
                     return 0;
                 var (_, py) = XY(point);
                 var wn = 0;
-                var bv = e.Current;
-                var bxy = XY(e.Current);
-                var aV = bv;
-                var aXY = bxy;
-                var cV = aV;
-                var cXY = aXY;
+                var bV = e.Current;
+                var aXY = XY(e.Current);
+                var aV = bV;
+                var bXY = aXY;
+                var firstV = aV;
+                var firstXY = bXY;
                 for (; ; )
                 {
                     var hasNext = e.MoveNext();
                     if (hasNext)
                     {
-                        aV = bv;
-                        bv = e.Current;
+                        aV = bV;
+                        bV = e.Current;
                     }
                     else
                     {
                         // If the last vertex already equals the first, the ring was given closed
                         // and the closing edge was already counted.
-                        if ((aXY.x == cXY.x) && (aXY.y == cXY.y))
+                        if ((bXY.x == firstXY.x) && (bXY.y == firstXY.y))
                             return wn;
-                        aV = bv;
-                        bv = cV;
+                        aV = bV;
+                        bV = firstV;
                     }
-                    (bxy, aXY) = (aXY, XY(bv));
-                    var (a_y, b_y) = (bxy.y, aXY.y);
+                    (aXY, bXY) = (bXY, XY(bV));
+                    var (ay, by) = (aXY.y, bXY.y);
                     // Upward edges crossing py with the point on their left add one; downward
                     // crossings with the point on their right subtract one. The half-open test
                     // counts a vertex exactly at py once.
-                    if (a_y <= py)
+                    if (ay <= py)
                     {
-                        if (b_y > py && IsLeft(aV, bv, point) > 0)
+                        if (by > py && IsLeft(aV, bV, point) > 0)
                         {
                             ++wn;
                         }
                     }
                     else
                     {
-                        if (b_y <= py && IsLeft(aV, bv, point) < 0)
+                        if (by <= py && IsLeft(aV, bV, point) < 0)
                         {
                             --wn;
                         }
@@ -233,50 +222,39 @@ namespace Zalvedor.Core.Geo
             var v0Y = 0d;
             var v1X = 0d;
             var v1Y = 0d;
-            var cX = 0d;
-            var cY = 0d;
+            var prevX = 0d;
+            var prevY = 0d;
             using (var i = points.GetEnumerator())
                 while (i.MoveNext())
                 {
-                    var pix = i.Current;
-                    (v1X, v1Y) = XY(pix);
-                    double v0X_;
-                    double v0Y_;
-                    double d_;
+                    (v1X, v1Y) = XY(i.Current);
                     if (first)
                     {
-                        (v0X_, v0Y_) = (v1X, v1Y);
-                        (v0X, v0Y) = (v0X_, v0Y_);
+                        (v0X, v0Y) = (v1X, v1Y);
                         first = false;
                     }
                     // Each vertex is shifted by the first vertex. The first pass gives a zero
                     // vector and adds nothing.
-                    v0X_ = v1X - v0X;
-                    v0Y_ = v1Y - v0Y;
+                    var shiftedX = v1X - v0X;
+                    var shiftedY = v1Y - v0Y;
                     // Cross product of the previous and current shifted vertices. The edge from
                     // the last vertex back to the first crosses the origin and adds zero, so the
                     // ring need not be closed.
-                    d_ = cX * v0Y_ - v0X_ * cY;
-                    a += d_;
-                    b += (cX + v0X_) * d_;
-                    c += (cY + v0Y_) * d_;
-                    (cX, cY) = (v0X_, v0Y_);
+                    var cross = prevX * shiftedY - shiftedX * prevY;
+                    a += cross;
+                    b += (prevX + shiftedX) * cross;
+                    c += (prevY + shiftedY) * cross;
+                    (prevX, prevY) = (shiftedX, shiftedY);
                 }
             // Near-zero area (a line, a single point, or an empty input) falls back to the
             // midpoint of the first and last vertices. Empty input yields the point at (0,0).
             if (Math.Abs(a) < 1e-14)//math.Epsilon gives a bad result!
             {
-                var x1 = (v0X + v1X) / 2.0;
-                var y1 = (v0Y + v1Y) / 2.0;
-                var pt1 = ConstructPoint(x1, y1);
-                return pt1;
+                return ConstructPoint((v0X + v1X) / 2.0, (v0Y + v1Y) / 2.0);
             }
             // Centroid = sum / (6A), and a holds 2A, so the divisor is 3a.
             var sixA = 3 * a;
-            var x = b / sixA + v0X;
-            var y = c / sixA + v0Y;
-            var pt = ConstructPoint(x, y);
-            return pt;
+            return ConstructPoint(b / sixA + v0X, c / sixA + v0Y);
         }
 
         /// <summary>
@@ -346,9 +324,7 @@ namespace Zalvedor.Core.Geo
                 // Two points have zero area, so Centroid falls back to their midpoint.
                 if (rl.Count == 2) return Centroid(points);
             }
-            var l = PolylineLength(points) / 2d;
-            var mid = Interpolate(points, l);
-            return mid;
+            return Interpolate(points, PolylineLength(points) / 2d);
         }
 
         /// <summary>
@@ -360,23 +336,23 @@ namespace Zalvedor.Core.Geo
             var bxy = XY(segment1.Item2);
             var dxy = XY(segment2.Item1);
             var exy = XY(segment2.Item2);
-            //calculate the lines in the form of a_*x + b_*y = C_
-            var a_ = (bxy.y - axy.y);
-            var b_ = (axy.x - bxy.x);
-            var C_ = a_ * axy.x + b_ * axy.y;
-            var a__ = (exy.y - dxy.y);
-            var b__ = (dxy.x - exy.x);
-            var C__ = a__ * dxy.x + b__ * dxy.y;
+            //calculate the lines in the form of a1*x + b1*y = c1
+            var a1 = (bxy.y - axy.y);
+            var b1 = (axy.x - bxy.x);
+            var c1 = a1 * axy.x + b1 * axy.y;
+            var a2 = (exy.y - dxy.y);
+            var b2 = (dxy.x - exy.x);
+            var c2 = a2 * dxy.x + b2 * dxy.y;
             // A zero determinant means the lines are parallel or coincident. The lines are
             // infinite, so the point may lie outside both segments.
-            var det = a_ * b__ - a__ * b_;
+            var det = a1 * b2 - a2 * b1;
             if (det == 0d)
             {
                 intersection = default(TPoint);
                 return false;
             }
 
-            intersection = ConstructPoint((b__ * C_ - b_ * C__) / det, (a_ * C__ - a__ * C_) / det);
+            intersection = ConstructPoint((b2 * c1 - b1 * c2) / det, (a1 * c2 - a2 * c1) / det);
             return true;
         }
 
@@ -389,17 +365,17 @@ namespace Zalvedor.Core.Geo
             var (bX, bY) = XY(segment1.Item2);
             var (cX, cY) = XY(segment2.Item1);
             var (dX, dY) = XY(segment2.Item2);
-            //calculate the lines in the form of a_*x + b_*y = C_
-            var a_ = (bY - aY);
-            var b_ = (aX - bX);
-            var C_ = a_ * aX + b_ * aY;
-            var a__ = (dY - cY);
-            var b__ = (cX - dX);
-            var C__ = a__ * cX + b__ * cY;
-            var det = a_ * b__ - a__ * b_;
+            //calculate the lines in the form of a1*x + b1*y = c1
+            var a1 = (bY - aY);
+            var b1 = (aX - bX);
+            var c1 = a1 * aX + b1 * aY;
+            var a2 = (dY - cY);
+            var b2 = (cX - dX);
+            var c2 = a2 * cX + b2 * cY;
+            var det = a1 * b2 - a2 * b1;
             if (det == 0d)
                 return default(TPoint);
-            return ConstructPoint((b__ * C_ - b_ * C__) / det, (a_ * C__ - a__ * C_) / det);
+            return ConstructPoint((b2 * c1 - b1 * c2) / det, (a1 * c2 - a2 * c1) / det);
         }
 
         /// <summary>
@@ -412,10 +388,9 @@ namespace Zalvedor.Core.Geo
             var (bX, bY) = XY(line.Item2);
             // Twice the triangle area divided by the base length gives the distance to the
             // infinite line. A degenerate line with equal ends divides by zero.
-            var a1 = Math.Abs((bY - aY) * pX - (bX - aX) * pY + bX * aY - bY * aX);
-            var b1 = Math.Sqrt(Math.Pow(bY - aY, 2) + Math.Pow(bX - aX, 2));
-            var dist = a1 / b1;
-            return dist;
+            var twiceArea = Math.Abs((bY - aY) * pX - (bX - aX) * pY + bX * aY - bY * aX);
+            var length = Math.Sqrt(Math.Pow(bY - aY, 2) + Math.Pow(bX - aX, 2));
+            return twiceArea / length;
         }
 
         /// <summary>
@@ -424,16 +399,15 @@ namespace Zalvedor.Core.Geo
         public(TPoint pt1, TPoint pt2) CreateParallelLine(double distanceToLine, in (TPoint, TPoint) line)
         {
             //first calculate the line parameters
-            var (tX, tY) = XY(line.Item1);
-            var (fX, fY) = XY(line.Item2);
-            var v1 = Math.Sqrt(Math.Pow(tY - fY, 2) + Math.Pow(fX - tX, 2));
-            // Unit normal (dy, -dx)/len. For the line (0,0)->(1,0) with distance 2 the result is
-            // (0,-2)->(1,-2).
-            var n1 = (tY - fY) / v1;
-            var n2 = (fX - tX) / v1;
-            var pt1 = ConstructPoint(tX + distanceToLine * n1, tY + distanceToLine * n2);
-            var pt2 = ConstructPoint(fX + distanceToLine * n1, fY + distanceToLine * n2);
-            return (pt1, pt2);
+            var (aX, aY) = XY(line.Item1);
+            var (bX, bY) = XY(line.Item2);
+            var length = Math.Sqrt(Math.Pow(aY - bY, 2) + Math.Pow(bX - aX, 2));
+            // Unit normal (-dy, dx)/len, on the left of the line. For the line (0,0)->(1,0) with
+            // distance 2 the result is (0,2)->(1,2).
+            var nX = (aY - bY) / length;
+            var nY = (bX - aX) / length;
+            return (ConstructPoint(aX + distanceToLine * nX, aY + distanceToLine * nY),
+                ConstructPoint(bX + distanceToLine * nX, bY + distanceToLine * nY));
         }
 
     }
