@@ -51,7 +51,7 @@ namespace Zalvedor.Core.Geo
 
     /// <summary>
     /// Takes the overlap of the two boxes; if they do not overlap, the result has Min greater than
-    /// Max on that axis. Example: x 0..10 clamped to 5..20 gives 5..15? No: gives 5..10.
+    /// Max on that axis. Example: x 0..10 clamped to 5..20 gives 5..10.
     /// </summary>
     public Bounds<T> Clamp(Bounds<T> toBounds)
     {
@@ -82,14 +82,14 @@ namespace Zalvedor.Core.Geo
     public unsafe Bounds<T2> Transform<T2>(Func<T, T2> transformation)
       where T2 : unmanaged
     {
-      T pConverted, pOtherConverted;
-      _ops.OppositeCorners(_pMin, _pMax, out pConverted, out pOtherConverted);
+      T otherCorner1, otherCorner2;
+      _ops.OppositeCorners(_pMin, _pMax, out otherCorner1, out otherCorner2);
       // Four results fit on the stack, which is why T2 must be unmanaged.
       T2* pOut = stackalloc T2[4];
       pOut[0] = transformation(Min);
       pOut[1] = transformation(Max);
-      pOut[2] = transformation(pConverted);
-      pOut[3] = transformation(pOtherConverted);
+      pOut[2] = transformation(otherCorner1);
+      pOut[3] = transformation(otherCorner2);
       Span<T2> asSpan = new Span<T2>(pOut, 4);
       return new Bounds<T2>(asSpan);
     }

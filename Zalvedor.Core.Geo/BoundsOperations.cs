@@ -27,14 +27,14 @@ namespace Zalvedor.Core.Geo
     /// +infinity always lands on the max edge and -infinity on the min edge. NaN fails both
     /// comparisons and passes through unchanged.
     /// </summary>
-    private void Clip(double xmin, double xmax, double ymin, double ymax, ref ProjectedPointD projectedPointF)
+    private void Clip(double xmin, double xmax, double ymin, double ymax, ref ProjectedPointD pt)
     {
-      projectedPointF.x = projectedPointF.x < xmin ? xmin : (projectedPointF.x > xmax ? xmax : projectedPointF.x);
-      projectedPointF.y = projectedPointF.y < ymin ? ymin : (projectedPointF.y > ymax ? ymax : projectedPointF.y);
-      if (double.IsInfinity(projectedPointF.x))
-        projectedPointF.x = double.IsPositiveInfinity(projectedPointF.x) ? xmax : xmin;
-      if (double.IsInfinity(projectedPointF.y))
-        projectedPointF.y = double.IsPositiveInfinity(projectedPointF.y) ? ymax : ymin;
+      pt.x = pt.x < xmin ? xmin : (pt.x > xmax ? xmax : pt.x);
+      pt.y = pt.y < ymin ? ymin : (pt.y > ymax ? ymax : pt.y);
+      if (double.IsInfinity(pt.x))
+        pt.x = double.IsPositiveInfinity(pt.x) ? xmax : xmin;
+      if (double.IsInfinity(pt.y))
+        pt.y = double.IsPositiveInfinity(pt.y) ? ymax : ymin;
     }
 
     /// <summary>
@@ -106,14 +106,14 @@ namespace Zalvedor.Core.Geo
     /// The infinity checks widen the float to double; float infinity stays infinity when widened,
     /// so the check matches the float value.
     /// </summary>
-    private void Clip(float xmin, float xmax, float ymin, float ymax, ref PixelPointF projectedPointF)
+    private void Clip(float xmin, float xmax, float ymin, float ymax, ref PixelPointF pt)
     {
-      projectedPointF._x = projectedPointF._x < xmin ? xmin : (projectedPointF._x > xmax ? xmax : projectedPointF._x);
-      projectedPointF._y = projectedPointF._y < ymin ? ymin : (projectedPointF._y > ymax ? ymax : projectedPointF._y);
-      if (double.IsInfinity(projectedPointF._x))
-        projectedPointF._x = float.IsPositiveInfinity(projectedPointF._x) ? xmax : xmin;
-      if (double.IsInfinity(projectedPointF._y))
-        projectedPointF._y = float.IsPositiveInfinity(projectedPointF._y) ? ymax : ymin;
+      pt._x = pt._x < xmin ? xmin : (pt._x > xmax ? xmax : pt._x);
+      pt._y = pt._y < ymin ? ymin : (pt._y > ymax ? ymax : pt._y);
+      if (double.IsInfinity(pt._x))
+        pt._x = float.IsPositiveInfinity(pt._x) ? xmax : xmin;
+      if (double.IsInfinity(pt._y))
+        pt._y = float.IsPositiveInfinity(pt._y) ? ymax : ymin;
     }
 
     public bool Within(in PixelPointF min, in PixelPointF max, in PixelPointF pt)
@@ -200,18 +200,14 @@ namespace Zalvedor.Core.Geo
     public void OppositeCorners(in ProjectedPointD p0, in ProjectedPointD p1, out ProjectedPointD p2,
       out ProjectedPointD p3)
     {
-      var (px, py) = (p0.x, p0.y);
-      var (qx, qy) = (p1.x, p1.y);
-      OppositeCorners<double>((px, py), (qx, qy), out var s, out var s1);
+      OppositeCorners<double>((p0.x, p0.y), (p1.x, p1.y), out var s, out var s1);
       p2 = new ProjectedPointD(s.x, s.y);
       p3 = new ProjectedPointD(s1.x, s1.y);
     }
 
     public void OppositeCorners(in PixelPointF p0, in PixelPointF p1, out PixelPointF p2, out PixelPointF p3)
     {
-      var (px, py) = (p0._x, p0._y);
-      var (qx, qy) = (p1._x, p1._y);
-      OppositeCorners<float>((px, py), (qx, qy), out var s, out var s1);
+      OppositeCorners<float>((p0._x, p0._y), (p1._x, p1._y), out var s, out var s1);
       p2 = new PixelPointF(s.x, s.y);
       p3 = new PixelPointF(s1.x, s1.y);
     }
@@ -232,16 +228,14 @@ namespace Zalvedor.Core.Geo
 
     public void DeconstructPoint(in ProjectedPointD pt, out double x, out double y)
     {
-      var (xMin, yMin) = (pt.x, pt.y);
-      x = xMin;
-      y = yMin;
+      x = pt.x;
+      y = pt.y;
     }
 
     public void DeconstructPoint(in PixelPointF pt, out double x, out double y)
     {
-      (double xMin, double yMin) = (pt._x, pt._y);
-      x = xMin;
-      y = yMin;
+      x = pt._x;
+      y = pt._y;
     }
 
     public void CreatePoint(double xMin, double yMin, out ProjectedPointD pp)
