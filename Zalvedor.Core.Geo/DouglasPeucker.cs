@@ -18,7 +18,7 @@ namespace Zalvedor.Core.Geo
       /// </summary>
       public static double PixelPoint(PixelPointF q, PixelPointF p1, PixelPointF p2)
       {
-        double len = p2.DistanceTo(ref p1);
+        double len = p2.DistanceTo(p1);
         if (len == 0)
           return q.DistanceTo(p1);
         var area = Math.Abs(q._x * (p2._y - p1._y) - q._y * (p2._x - p1._x) + p2._x * p1._y - p2._y * p1._x);
@@ -57,10 +57,9 @@ namespace Zalvedor.Core.Geo
         var n = p0.Length;
         var p1Arr = p1.Components.ToArray();
         var p2Arr = p2.Components;
-        double[] t;
 
         // Next we subtract V from W
-        t = p2Arr.Zip(p1Arr, (a, b) => a - b).ToArray();
+        var t = p2Arr.Zip(p1Arr, (a, b) => a - b).ToArray();
 
         // If W has any non-zero component...
         if (t.Any(Nonzero))
