@@ -63,9 +63,9 @@ namespace Zalvedor.Core.Geo
             /// </summary>
             public readonly bool straddle;
             #region ISpatialData
-            public SpatialIndexEntry(T tee, Envelope envelope, bool straddles = false)
+            public SpatialIndexEntry(T item, Envelope envelope, bool straddles = false)
             {
-                t = tee;
+                t = item;
                 _env = envelope;
                 straddle = straddles;
             }
@@ -142,13 +142,13 @@ namespace Zalvedor.Core.Geo
             // Bulk loading applies only to an empty tree. Otherwise entries are inserted one by
             // one.
             if (_rt.Count == 0)//bulk load
-                _rt.BulkLoad(ts.SelectMany(t => MakeNodes(t)).ToArray());
+                _rt.BulkLoad(ts.SelectMany(t => MakeEntries(t)).ToArray());
             else
                 foreach (var t in ts)
                     Add(t);
         }
 
-        private IEnumerable<SpatialIndexEntry> MakeNodes(T thing)
+        private IEnumerable<SpatialIndexEntry> MakeEntries(T thing)
         {
             var bounds = _bounder(thing);
             var count = BoundsToEnvelopes(bounds, out var env1, out var env2);
@@ -174,8 +174,7 @@ namespace Zalvedor.Core.Geo
             _rt.Insert(entry);
             if (count == 2)
             {
-                var entry2 = new SpatialIndexEntry(item, env2, true);
-                _rt.Insert(entry2);
+                _rt.Insert(new SpatialIndexEntry(item, env2, true));
                 ++_duplicates;
             }
         }

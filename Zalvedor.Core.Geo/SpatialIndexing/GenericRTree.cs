@@ -42,28 +42,28 @@ namespace Zalvedor.Core.Geo.SpatialIndexing
             return svg.ToString();
         }
 
-        private static void ToSvg(Node subtree, int v, StringBuilder sb)
+        private static void ToSvg(Node subtree, int level, StringBuilder sb)
         {
             string cls = null;
             if (subtree is Node<TEntry> leaf)
             {
                 // Entries are tagged one level below the leaf that holds them.
-                cls = $"en l-{v + 1}";
+                cls = $"en l-{level + 1}";
                 foreach (var c in leaf.Children)
                 {
                     WriteSvgRect(cls, c.Envelope, sb);
                 }
 
-                cls = $"le l-{v}";
+                cls = $"le l-{level}";
             }
             else if (subtree is Node<Node> intern)
             {
                 foreach (var c in intern.Children)
                 {
-                    ToSvg(c, v+1, sb);
+                    ToSvg(c, level+1, sb);
                 }
 
-                cls = $"in l-{v}";
+                cls = $"in l-{level}";
             }
 
             // Children are written before the node's own outline, so enclosing rectangles are
@@ -144,10 +144,6 @@ namespace Zalvedor.Core.Geo.SpatialIndexing
             // The stored envelope must equal the exact bounding rectangle, not just contain it.
             if (!actual.Equals(computed))
             {
-                actual = node.Envelope;
-                actual.Contains(computed); // too small?
-                actual = node.Envelope;
-                computed.Contains(actual); // too big?
                 throw new InvalidOperationException("Invalid bounding box");
             }
         }
@@ -253,7 +249,7 @@ namespace Zalvedor.Core.Geo.SpatialIndexing
                 return;
             }
             // h is significant: gives the "depth" of the whole thing
-            // The basic idea is to recursively subdivide, so we start by dividing the port set by maxEntries
+            // The basic idea is to recursively subdivide, so we start by dividing the entry set by maxEntries
             // That gives us e.g. n=1000, e=20 -> 50. Each of the subdivisions will have 20 entries, or perhaps fewer if it's the last one
             int h = (int)Math.Ceiling(Math.Log(n, _maxEntries));
             // With n = 1000 and M = 20: h = ceil(log20 1000) = 3, childSize = 400 entries per root
@@ -439,13 +435,11 @@ namespace Zalvedor.Core.Geo.SpatialIndexing
 
         private void Split<T>(Node<T> existing, Node<T> newNode) where T : ISpatialData
         {
-            int minChildren = _minEntries;
-            int maxReasonable = _maxEntries;
-            int min_K = minChildren;
+            int min_K = _minEntries;
             // Split points run from m to M - m + 1, so both halves keep at least m children. With
             // M = 20 and m = 7, the 21 overflowing children give k from 7 to 14, leaving 14 down
             // to 7 children in the new node.
-            int max_K = min_K + (maxReasonable - (2 * minChildren) + 2) - 1;
+            int max_K = min_K + (_maxEntries - (2 * _minEntries) + 2) - 1;
             // ChooseToSplitOnX leaves the list sorted by Y, so the X order has to be restored here
             // when X wins. ChooseSplitIndex then cuts the list in whatever order it is in.
             if (ChooseToSplitOnX(existing.Children, min_K, max_K))
@@ -621,7 +615,7 @@ namespace Zalvedor.Core.Geo.SpatialIndexing
             {
                 if (reinsert.Node is Node<TEntry> leafItem)
                 {
-                    foreach (var entry in leaf.Children)
+                    foreach (var entry in leafItem.Children)
                     {
                         Insert(entry, RootHeight);
                     }
@@ -721,7 +715,7 @@ namespace Zalvedor.Core.Geo.SpatialIndexing
             // Sums, over every sibling, the extra intersection area gained by extending
             // nodes[index] to cover other. The cost is linear in siblings per candidate, so each
             // choice is quadratic.
-            double bestEnlargement = 0;
+            double overlapEnlargement = 0;
 
             Envelope original = nodes[index].Envelope;
             Envelope newEnvelope = original.Extend(other);
@@ -729,13 +723,13 @@ namespace Zalvedor.Core.Geo.SpatialIndexing
             {
                 if (j != index)
                 {
-                    bestEnlargement +=
+                    overlapEnlargement +=
                         nodes[j].Envelope.IntersectionArea(newEnvelope)
                       - nodes[j].Envelope.IntersectionArea(original);
                 }
             }
 
-            return bestEnlargement;
+            return overlapEnlargement;
         }
 
         private Node FindLeastOverlap(List<Node> nodes, in Envelope e)
@@ -1039,8 +1033,8 @@ namespace Zalvedor.Core.Geo.SpatialIndexing
         // method templates for a generic method.
         private static class Comparers<T> where T : ISpatialData
         {
-            public static (double, double) Xs(in T tee) => (tee.Envelope.X1, tee.Envelope.X2);
-            public static (double, double) Ys(in T tee) => (tee.Envelope.Y1, tee.Envelope.Y2);
+            public static (double, double) Xs(in T item) => (item.Envelope.X1, item.Envelope.X2);
+            public static (double, double) Ys(in T item) => (item.Envelope.Y1, item.Envelope.Y2);
 
             static int CompareLowThenHigh((double, double) a, (double, double) b)
             {
