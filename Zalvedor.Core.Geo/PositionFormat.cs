@@ -10,19 +10,19 @@ namespace Zalvedor.Core.Geo
     /// </summary>
     public static class PositionFormat
     {
-        public static string Format<TLatLon>(this IPositionFormat format, TLatLon latlon, IFormatProvider formatProvider = null) where TLatLon:Formatting.IFormattablePosition
+        public static string Format<TLatLon>(this IPositionFormat format, TLatLon latlon, IFormatProvider formatProvider = null) where TLatLon:IFormattablePosition
         {
             // A null provider falls back to the current culture, so output follows the machine's
             // locale unless one is passed.
             return format.Format(latlon.Latitude, latlon.Longitude, formatProvider ?? CultureInfo.CurrentCulture);
         }
 
-        public static string ToString<TLatLon>(this TLatLon latlon, string format, IFormatProvider formatProvider = null) where TLatLon : Formatting.IFormattablePosition
+        public static string ToString<TLatLon>(this TLatLon latlon, string format, IFormatProvider formatProvider = null) where TLatLon : IFormattablePosition
         {
             return PositionFormatString.ToStringHelper(latlon, format, formatProvider);
         }
 
-        public static string ToString<TLatLon>(this TLatLon latlon, IPositionFormat format, IFormatProvider formatProvider = null) where TLatLon: Formatting.IFormattablePosition
+        public static string ToString<TLatLon>(this TLatLon latlon, IPositionFormat format, IFormatProvider formatProvider = null) where TLatLon: IFormattablePosition
         {
             return format.Format(latlon, formatProvider);
         }

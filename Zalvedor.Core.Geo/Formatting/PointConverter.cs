@@ -13,8 +13,7 @@ namespace Zalvedor.Core.Geo.Formatting
             // with a default point.
             try
             {
-                var result = SPoint.Parse(text);
-                t = result;
+                t = SPoint.Parse(text);
                 return true;
             }
             catch

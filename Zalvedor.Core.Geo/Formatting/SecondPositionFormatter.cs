@@ -39,9 +39,9 @@ namespace Zalvedor.Core.Geo.Formatting
         /// Splits the rounded total seconds, so a round-up carries into minutes and degrees.
         /// Example: 51.5° is 185400 s, giving m = 3090, d = 51, s = 0 and m = 30, so 51° 30' 0".
         /// </summary>
-        private void ExtractFractionalSeconds(double lat, out int d, out int m, out double s)
+        private void ExtractFractionalSeconds(double degs, out int d, out int m, out double s)
         {
-            s = AbsRound(lat * 60 * 60, Precision);
+            s = AbsRound(degs * 60 * 60, Precision);
             m = (int) s / 60;
             d = m / 60;
             // Subtracting the whole minutes keeps the fractional part of the seconds.

@@ -3,7 +3,7 @@ using System;
 namespace Zalvedor.Core.Geo.GeoPix
 {
     /// <summary>
-    /// PixelPointary, stores a pixel position, rather than a real world integer coord
+    /// Stores a pixel position, rather than a real world integer coord
     /// </summary>
     public struct PixelPoint : IEquatable<PixelPoint>
     {

@@ -82,9 +82,9 @@ namespace Zalvedor.Core.Geo.GeoPix
         /// </summary>
         public double SquaredDistanceTo(in ProjectedPointD other)
         {
-            var x2 = other.x - this.x;
-            var y2 = other.y - this.y;
-            return x2 * x2 + y2 * y2;
+            var dx = other.x - this.x;
+            var dy = other.y - this.y;
+            return dx * dx + dy * dy;
         }
 
         public double DistanceTo(in ProjectedPointD other)
